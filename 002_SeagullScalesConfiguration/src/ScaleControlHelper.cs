@@ -640,7 +640,7 @@ namespace Seagull.Scales.Configuration
                         }
                     }
 
-                    SetScaleValue(_weight, _tareWeight);
+                    this.UpdateWeightAppearance();
  
                     // Falling below the minimum stable weight re-arms auto-capture for the next
                     // load.

@@ -1,0 +1,27 @@
+/* Stand-in for a serial port's modem lines, loaded with LD_PRELOAD: Mono's SerialPort sets DTR and
+   RTS when it opens a port, which a pseudo-terminal refuses; these ioctls then succeed instead. */
+#define _GNU_SOURCE
+#include <dlfcn.h>
+#include <errno.h>
+#include <stdarg.h>
+#include <sys/ioctl.h>
+
+int ioctl(int fd, unsigned long request, ...)
+{
+    static int (*real_ioctl)(int, unsigned long, void *);
+    va_list args;
+    va_start(args, request);
+    void *arg = va_arg(args, void *);
+    va_end(args);
+    if (!real_ioctl)
+        real_ioctl = (int (*)(int, unsigned long, void *))dlsym(RTLD_NEXT, "ioctl");
+    int result = real_ioctl(fd, request, arg);
+    if (result < 0 && errno == ENOTTY && (request == TIOCMGET || request == TIOCMSET
+                                          || request == TIOCMBIS || request == TIOCMBIC))
+    {
+        if (request == TIOCMGET)
+            *(int *)arg = 0;
+        return 0;
+    }
+    return result;
+}
