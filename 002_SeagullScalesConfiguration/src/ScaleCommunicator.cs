@@ -142,7 +142,7 @@ namespace Seagull.Scales.Configuration
                     if (TareMethod == TareMethod.Emulated)
                     {
                         tareWeight.Add(_emulatedTareWeight);
-                        weight = weight + new Weight(-tareWeight.Value, weight.Units);
+                        weight = new Weight(weight.Value - tareWeight.Value, weight.Units);
                     }
                 }
                 if (TareMethod == TareMethod.Scale && Ask(Protocol.TareWeightCommand, out scaleTareWeight, out tareStable))
