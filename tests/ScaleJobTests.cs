@@ -113,6 +113,13 @@ public class ScaleJobTests : IDisposable
         _input.CaptureButton.PerformClick();
         Assert.True(Until(() => _retaken && _input.CaptureButton.Text == "Capture"));
         Assert.True(Until(() => _helper.NetWeightText == "3.00 lb"));
+
+        // A capture ends with its connection.
+        _input.CaptureButton.PerformClick();
+        Assert.True(Until(() => _input.CaptureButton.Text == "Redo"));
+        _helper.StopConnection();
+        Start();
+        Load(2, "2.00 lb");
     }
 
     [Fact]
@@ -128,7 +135,7 @@ public class ScaleJobTests : IDisposable
             _scale.StandardInput.WriteLine(2);
             Assert.True(Until(() => _captured != null));
             Assert.Equal(2, _captured.NetWeight.Value);
-            Assert.Contains("0x4f1", stderr.Text);
+            Assert.True(Until(() => stderr.Text.Contains("0x4f1")));
         }
     }
 

@@ -449,12 +449,12 @@ namespace Seagull.Scales.Configuration
                     this._scaleInput.SynchronizationContext.Post(obj => { _scaleInput.CaptureButton.Text = Seagull.Scales.Configuration.Properties.Resources.IdsRedo; }, null);
                     _capturing = false;
 
-                    // With auto-capture and print-after-capture, the host is told to finish. A
-                    // model that forces auto-capture pauses the readings instead, and a retake
-                    // resumes them.
+                    // With auto-capture and print-after-capture, the host is told to finish, from
+                    // the UI thread and not under the lock. A model that forces auto-capture pauses
+                    // the readings instead, and a retake resumes them.
                     if (this.AutoCaptureStableWeight && this.PrintAfterCapture)
                     {
-                        SendMessage(_hWndToNotify, WM_FINISH_WIZARD, 0, 0);
+                        this._scaleInput.SynchronizationContext.Post(obj => { SendMessage(_hWndToNotify, WM_FINISH_WIZARD, 0, 0); }, null);
                     }
                     else if (this.AlwaysAutoCaptureStableWeight)
                     {
@@ -561,7 +561,10 @@ namespace Seagull.Scales.Configuration
                 _scaleInput.TareButton.Click -= new EventHandler(tareButton_Click);
                 _scaleInput.ClearTareWeightButton.Click -= new EventHandler(clearTareWeightButton_Click);
 
-                // Resets the display to zero with no tare, so the gross equals the zero net.
+                // Resets the display to zero with no tare, so the gross equals the zero net, and
+                // drops the capture.
+                _capturedNetWeight = null;
+                _capturedTareWeight = null;
                 SetScaleValue(new Weight(0, _weightUnits), null);
                 this._scaleInput.SetCapturedWeight(String.Empty);
 
