@@ -39,7 +39,7 @@ namespace Seagull.Scales.Configuration
         /// </summary>
         [ScaleDisplayCategory("ScalePropertyGridCategory_ScaleDisplayOptions")]
         [ScaleDisplayName("ScalePropertyGridName_MinimumValue")]
-        [DefaultValue((float)0.0)]
+        [DefaultValue(0f)]
         [ScaleDisplayDescription("ScalePropertyGridPropertyDescription_MinimumValue")]
         public float MinimumValue
         {
@@ -56,7 +56,7 @@ namespace Seagull.Scales.Configuration
 
         [ScaleDisplayDescription("ScalePropertyGridPropertyDescription_MaximumValue")]
         [ScaleDisplayCategory("ScalePropertyGridCategory_ScaleDisplayOptions")]
-        [DefaultValue((float)100.0)]
+        [DefaultValue(100f)]
         [ScaleDisplayName("ScalePropertyGridName_MaximumValue")]
         public float MaximumValue
         {
@@ -70,7 +70,7 @@ namespace Seagull.Scales.Configuration
             }
         }
 
-        [DefaultValue((int)10)]
+        [DefaultValue(10)]
         [ScaleDisplayName("ScalePropertyGridName_MajorTickDivisions")]
         [ScaleDisplayDescription("ScalePropertyGridPropertyDescription_MajorTickDivisions")]
         [ScaleDisplayCategory("ScalePropertyGridCategory_ScaleDisplayOptions")]
@@ -87,7 +87,7 @@ namespace Seagull.Scales.Configuration
         }
 
         [ScaleDisplayName("ScalePropertyGridName_MinorTickDivisions")]
-        [DefaultValue((int)2)]
+        [DefaultValue(2)]
         [ScaleDisplayDescription("ScalePropertyGridPropertyDescription_MinorTickDivisions")]
         [ScaleDisplayCategory("ScalePropertyGridCategory_ScaleDisplayOptions")]
         public int MinorTickDivisions
@@ -105,7 +105,7 @@ namespace Seagull.Scales.Configuration
         [ScaleDisplayName("ScalePropertyGridName_TickMarkTextPointSize")]
         [ScaleDisplayDescription("ScalePropertyGridPropertyDescription_TickMarkTextPointSize")]
         [ScaleDisplayCategory("ScalePropertyGridCategory_ScaleDisplayOptions")]
-        [DefaultValue((float)8.0)]
+        [DefaultValue(8f)]
         public float TickMarkTextPointSize
         {
             get
