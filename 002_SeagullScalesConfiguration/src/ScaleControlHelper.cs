@@ -7,6 +7,7 @@ using System.Runtime.InteropServices;
 using System.Drawing;
 
 using Seagull.Controls;
+using Seagull.Scales.Configuration.Properties;
 
 namespace Seagull.Scales.Configuration
 {
@@ -446,7 +447,7 @@ namespace Seagull.Scales.Configuration
 
                     // Posted because this may run on the communicator's thread. Clearing
                     // _capturing makes the next click a retake.
-                    this._scaleInput.SynchronizationContext.Post(obj => { _scaleInput.CaptureButton.Text = Seagull.Scales.Configuration.Properties.Resources.IdsRedo; }, null);
+                    this._scaleInput.SynchronizationContext.Post(obj => { _scaleInput.CaptureButton.Text = Resources.IdsRedo; }, null);
                     _capturing = false;
 
                     // With auto-capture and print-after-capture, the host is told to finish, from
@@ -480,7 +481,7 @@ namespace Seagull.Scales.Configuration
                     }
                 }
 
-                this._scaleInput.SynchronizationContext.Post(obj => { _scaleInput.CaptureButton.Text = Seagull.Scales.Configuration.Properties.Resources.IdsCapture; }, null);
+                this._scaleInput.SynchronizationContext.Post(obj => { _scaleInput.CaptureButton.Text = Resources.IdsCapture; }, null);
                 _capturing = true;
 
                 this.ResumeConnection();
@@ -522,7 +523,7 @@ namespace Seagull.Scales.Configuration
                 }
                 catch (Exception e)
                 {
-                    MessageBox.Show(e.Message, Seagull.Scales.Configuration.Properties.Resources.IdsCannotOpenScaleConnection, 
+                    MessageBox.Show(e.Message, Resources.IdsCannotOpenScaleConnection, 
                         MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     return false;
                 }
@@ -568,7 +569,7 @@ namespace Seagull.Scales.Configuration
                 SetScaleValue(new Weight(0, _weightUnits), null);
                 this._scaleInput.SetCapturedWeight(String.Empty);
 
-                this._scaleInput.SynchronizationContext.Post(obj => { _scaleInput.CaptureButton.Text = Seagull.Scales.Configuration.Properties.Resources.IdsCapture; }, null);
+                this._scaleInput.SynchronizationContext.Post(obj => { _scaleInput.CaptureButton.Text = Resources.IdsCapture; }, null);
             }
         }
 
